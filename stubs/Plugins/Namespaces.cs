@@ -1,0 +1,3 @@
+// Stand-ins for TouchScript and Unity's Standard Assets: LoadSceneManager only imports these namespaces.
+namespace TouchScript.Behaviors { }
+namespace UnityStandardAssets.CrossPlatformInput { }
