@@ -1,0 +1,117 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Lists the 2D gallery of the project in PlayerPrefs "IdProject". Each item is a clone of the
+/// inactive template under container, with a "Caption" Text and a "Thumb" Image.
+/// </summary>
+public class Gallery2DManager : MonoBehaviour
+{
+    public ToastManager toastManager;
+    public ApiConnection apiConnection;
+    public HelperManager helperManager;
+
+    public Transform container;
+    public GameObject template;
+
+    /// <summary>
+    /// The Image inside helperManager.popUpImage2D that shows the full picture.
+    /// </summary>
+    public Image popUpImage;
+
+    // Full-size image_url per listed item, looked up by ShowImage.
+    private Dictionary<GameObject, string> listItem = new Dictionary<GameObject, string>();
+
+    private Coroutine popUpLoad;
+
+    public void Get2DGallery()
+    {
+        // Cleared here too, so a failed request does not leave another project's gallery showing.
+        ClearGallery();
+        apiConnection.Get2DGallery(this, PlayerPrefs.GetString("IdProject"));
+    }
+
+    /// <summary>
+    /// Also receives project_gallery_not_found, whose status is not SUCCESS and whose data may be
+    /// null.
+    /// </summary>
+    public void CallGet2DGallery(ResListGallery2D resListGallery2D)
+    {
+        ClearGallery();
+
+        if (resListGallery2D.status == "SUCCESS" && resListGallery2D.data != null && resListGallery2D.data.Count > 0)
+        {
+            foreach (Gallery2D gallery in resListGallery2D.data)
+            {
+                GameObject item = Instantiate(template, container) as GameObject;
+                item.name = "ObjectGallery~" + gallery.id;
+                item.transform.Find("Caption").GetComponent<Text>().text = gallery.caption;
+                item.SetActive(true);
+                listItem.Add(item, gallery.image_url);
+
+                StartCoroutine(IEnumeratorSetImage(item.transform.Find("Thumb").GetComponent<Image>(), gallery.thumbnail_url));
+            }
+        }
+        else
+        {
+            toastManager.ShowToast("error", "No gallery for this project");
+        }
+
+        apiConnection.HideLoadingPanel();
+    }
+
+    /// <summary>
+    /// Button handler on the item: its OnClick passes the item itself (the template's own
+    /// GameObject, remapped to the clone on Instantiate).
+    /// </summary>
+    public void ShowImage(GameObject item)
+    {
+        string imageUrl;
+        if (!listItem.TryGetValue(item, out imageUrl))
+        {
+            return;
+        }
+
+        // A slower earlier load must not replace the picture just asked for.
+        if (popUpLoad != null)
+        {
+            StopCoroutine(popUpLoad);
+        }
+        popUpImage.sprite = null;
+        helperManager.ShowPopUpImage();
+        popUpLoad = StartCoroutine(IEnumeratorSetImage(popUpImage, imageUrl));
+    }
+
+    private void ClearGallery()
+    {
+        foreach (GameObject item in listItem.Keys)
+        {
+            Destroy(item);
+        }
+        listItem.Clear();
+        Resources.UnloadUnusedAssets();
+    }
+
+    private IEnumerator IEnumeratorSetImage(Image img, string url)
+    {
+        Hashtable headers = new Hashtable();
+        headers.Add("User-Agent", "Studio-Kunkun3D");
+
+        using (var www = new WWW(url, null, headers))
+        {
+            yield return www;
+
+            try
+            {
+                img.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), Vector2.zero);
+            }
+            catch (Exception e)
+            {
+                Debug.Log(e.Message + " - " + url);
+            }
+        }
+    }
+}
