@@ -30,28 +30,6 @@ public class DetailProjectManager : MonoBehaviour
         textClient.text = project.client_name;
         textDate.text = project.project_date_string;
         textDescription.text = project.description;
-        StartCoroutine(IEnumeratorSetCoverImage(project));
-    }
-
-    private IEnumerator IEnumeratorSetCoverImage(ProjectDB project)
-    {
-        Hashtable headers = new Hashtable();
-        headers.Add("User-Agent", "Studio-Kunkun3D");
-        string tempImageSource = "file://" + project.image_url;
-
-        using (var www = new WWW(tempImageSource, null, headers))
-        {
-            yield return www;
-
-            try
-            {
-                imageCover.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), Vector2.zero);
-                Resources.UnloadUnusedAssets();
-            }
-            catch (Exception e)
-            {
-                Debug.Log(e.Message + " - " + tempImageSource);
-            }
-        }
+        StartCoroutine(ImageLoader.SetImage(imageCover, "file://" + project.image_url));
     }
 }

@@ -52,7 +52,7 @@ public class Gallery2DManager : MonoBehaviour
                 item.SetActive(true);
                 listItem.Add(item, gallery.image_url);
 
-                StartCoroutine(IEnumeratorSetImage(item.transform.Find("Thumb").GetComponent<Image>(), gallery.thumbnail_url));
+                StartCoroutine(ImageLoader.SetImage(item.transform.Find("Thumb").GetComponent<Image>(), gallery.thumbnail_url));
             }
         }
         else
@@ -82,7 +82,7 @@ public class Gallery2DManager : MonoBehaviour
         }
         popUpImage.sprite = null;
         helperManager.ShowPopUpImage();
-        popUpLoad = StartCoroutine(IEnumeratorSetImage(popUpImage, imageUrl));
+        popUpLoad = StartCoroutine(ImageLoader.SetImage(popUpImage, imageUrl));
     }
 
     private void ClearGallery()
@@ -93,25 +93,5 @@ public class Gallery2DManager : MonoBehaviour
         }
         listItem.Clear();
         Resources.UnloadUnusedAssets();
-    }
-
-    private IEnumerator IEnumeratorSetImage(Image img, string url)
-    {
-        Hashtable headers = new Hashtable();
-        headers.Add("User-Agent", "Studio-Kunkun3D");
-
-        using (var www = new WWW(url, null, headers))
-        {
-            yield return www;
-
-            try
-            {
-                img.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), Vector2.zero);
-            }
-            catch (Exception e)
-            {
-                Debug.Log(e.Message + " - " + url);
-            }
-        }
     }
 }

@@ -40,7 +40,7 @@ public class PageHomeManager : MonoBehaviour
             slide.transform.Find("Name").GetComponent<Text>().text = project.name;
             listSlider.Add(slide);
 
-            StartCoroutine(IEnumeratorSetCoverImage(slide.transform.Find("Cover").GetComponent<Image>(), project.image_url));
+            StartCoroutine(ImageLoader.SetImage(slide.transform.Find("Cover").GetComponent<Image>(), project.image_url));
         }
 
         CallSlider();
@@ -75,26 +75,6 @@ public class PageHomeManager : MonoBehaviour
 
             yield return new WaitForSeconds(slideDuration);
             index = (index + 1) % listSlider.Count;
-        }
-    }
-
-    private IEnumerator IEnumeratorSetCoverImage(Image img, string url)
-    {
-        Hashtable headers = new Hashtable();
-        headers.Add("User-Agent", "Studio-Kunkun3D");
-
-        using (var www = new WWW(url, null, headers))
-        {
-            yield return www;
-
-            try
-            {
-                img.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), Vector2.zero);
-            }
-            catch (Exception e)
-            {
-                Debug.Log(e.Message + " - " + url);
-            }
         }
     }
 }

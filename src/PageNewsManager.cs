@@ -41,29 +41,9 @@ public class PageNewsManager : MonoBehaviour
             item.SetActive(true);
             listNews.Add(item);
 
-            StartCoroutine(IEnumeratorSetImage(item.transform.Find("Picture").GetComponent<Image>(), news.image_url));
+            StartCoroutine(ImageLoader.SetImage(item.transform.Find("Picture").GetComponent<Image>(), news.image_url));
         }
 
         apiConnection.HideLoadingPanel();
-    }
-
-    private IEnumerator IEnumeratorSetImage(Image img, string url)
-    {
-        Hashtable headers = new Hashtable();
-        headers.Add("User-Agent", "Studio-Kunkun3D");
-
-        using (var www = new WWW(url, null, headers))
-        {
-            yield return www;
-
-            try
-            {
-                img.sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), Vector2.zero);
-            }
-            catch (Exception e)
-            {
-                Debug.Log(e.Message + " - " + url);
-            }
-        }
     }
 }

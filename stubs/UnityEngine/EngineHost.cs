@@ -53,7 +53,8 @@ namespace UnityEngine
             sceneBuilders[name]();
         }
 
-        public static bool IsIdle => coroutines.Count == 0 && invokes.Count == 0 && pendingScene == null && XRSettings.pendingDevice == null && !WWW.AnyPending;
+        public static bool IsIdle => coroutines.Count == 0 && invokes.Count == 0 && pendingScene == null && XRSettings.pendingDevice == null && !WWW.AnyPending
+            && !behaviours.Any(b => b.isActiveAndEnabled && !b.started);
 
         /// <summary>Runs frames until nothing is pending, at most maxSeconds of simulated time.</summary>
         public static void RunUntilIdle(float maxSeconds = 5f)
