@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -62,12 +63,15 @@ public abstract class AppSession : IDisposable
         Run("ListProjectManager.DownloadProject " + id);
     }
 
+    /// <summary>No script threw along the way (Unity would have logged it as an error).</summary>
     public void Dispose()
     {
+        List<Exception> errors = EngineHost.Errors.ToList();
         server.Dispose();
         EngineHost.Reset();
         Directory.SetCurrentDirectory(previousFolder);
         try { Directory.Delete(folder, true); } catch (IOException) { }
+        Assert.Empty(errors);
     }
 
     static string FindRepo()

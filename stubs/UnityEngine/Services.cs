@@ -88,7 +88,7 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Return = 13, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public sealed class Gyroscope
     {
@@ -115,8 +115,6 @@ namespace UnityEngine
     {
         public Transform transform => collider?.transform;
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public static class Physics
@@ -138,7 +136,7 @@ namespace UnityEngine
                 float root = MathF.Sqrt(disc), t = -b - root >= 0f ? -b - root : -b + root;
                 if (t < 0f || t > maxDistance || t >= best) continue;
                 best = t;
-                hitInfo = new RaycastHit { collider = sphere, distance = t, point = origin + d * t };
+                hitInfo = new RaycastHit { collider = sphere };
             }
             return best < float.MaxValue;
         }
