@@ -202,7 +202,7 @@ public class AppSceneTests : AppSession
         DownloadProject(Garden);
         Assert.Equal("PROJECT DOWNLOADED", Toast);
         Assert.True(File.Exists(Path.Combine(ProjectFolder(Garden), "layout", "p1_layout.jpg")));
-        Assert.Equal(8, Directory.GetFiles(Path.Combine(ProjectFolder(Garden), "360")).Length);
+        Assert.Equal(10, Directory.GetFiles(Path.Combine(ProjectFolder(Garden), "360")).Length);
         ProjectDB row = Db.GetProjectWithSpesificId("1");
         Assert.Equal("1", row.is_download);
         Assert.Contains("Living Room", row.json_360);
@@ -238,7 +238,7 @@ public class AppSceneTests : AppSession
         Assert.Equal("PROJECT UPDATED", Toast);
         Assert.False(Shown("Canvas/PanelWarning"));
         Assert.True(File.Exists(layout));
-        Assert.Equal(8, Directory.GetFiles(Path.Combine(ProjectFolder(Garden), "360")).Length);
+        Assert.Equal(10, Directory.GetFiles(Path.Combine(ProjectFolder(Garden), "360")).Length);
         Assert.Equal("1", Db.GetProjectWithSpesificId("1").is_download);
     }
 

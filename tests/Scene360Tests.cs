@@ -1,5 +1,3 @@
-using System.IO;
-using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -86,12 +84,6 @@ public class Scene360Tests : AppSession
     [Fact]
     public void ChoosingAStyleChangesThePicture()
     {
-        // A second day style in the living room, so the menu offers a choice.
-        string file = Path.Combine(folder, "data", "data.json");
-        JsonNode data = JsonNode.Parse(File.ReadAllText(file));
-        data["projects"][0]["list_360"][0]["list_image"].AsArray().Add(JsonNode.Parse(
-            "{\"id_image\":\"113\",\"style_name\":\"Classic_siang\",\"image\":\"projects/1/360/p1_kitchen_classic_siang.jpg\",\"thumbnail\":\"projects/1/360/p1_kitchen_classic_siang_thumb.jpg\",\"is_default\":\"0\"}"));
-        File.WriteAllText(file, data.ToJsonString());
         Open();
         Run("head 14 0");
         Run("tap " + Menu + "IconMenu-Style");
@@ -100,7 +92,7 @@ public class Scene360Tests : AppSession
         Run("tap " + Menu + "ContainerStyleMenu/BoxStyle-11/MenuStyleRoom-113");
         Assert.False(Shown(Menu + "ContainerStyleMenu"));
         Assert.Equal("Styles", Text(Menu + "IconMenu-Style/Text"));
-        Assert.Equal("p1_kitchen_classic_siang.jpg", Picture());
+        Assert.Equal("p1_living_rustic_siang.jpg", Picture());
     }
 
     [Fact]
