@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,12 +18,6 @@ public class DetailProjectManager : MonoBehaviour
     public void ShowDetailProject(string idProject)
     {
         ProjectDB project = dbManager.GetProjectWithSpesificId(idProject);
-        // An unknown or empty id (e.g. a stale IdProject after sign-out) leaves the page as it is.
-        if (project == null)
-        {
-            return;
-        }
-
         textName.text = project.name;
         textClient.text = project.client_name;
         textDate.text = project.project_date_string;

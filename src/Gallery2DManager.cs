@@ -1,5 +1,3 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,11 +23,9 @@ public class Gallery2DManager : MonoBehaviour
     // Full-size image_url per listed item, looked up by ShowImage.
     private Dictionary<GameObject, string> listItem = new Dictionary<GameObject, string>();
 
-    private Coroutine popUpLoad;
-
     public void Get2DGallery()
     {
-        // Cleared here too, so a failed request does not leave another project's gallery showing.
+        // The earlier list goes when a new one is asked for, so a failed request leaves none.
         ClearGallery();
         apiConnection.Get2DGallery(this, PlayerPrefs.GetString("IdProject"));
     }
@@ -40,9 +36,7 @@ public class Gallery2DManager : MonoBehaviour
     /// </summary>
     public void CallGet2DGallery(ResListGallery2D resListGallery2D)
     {
-        ClearGallery();
-
-        if (resListGallery2D.status == "SUCCESS" && resListGallery2D.data != null && resListGallery2D.data.Count > 0)
+        if (resListGallery2D.status == "SUCCESS")
         {
             foreach (Gallery2D gallery in resListGallery2D.data)
             {
@@ -69,20 +63,8 @@ public class Gallery2DManager : MonoBehaviour
     /// </summary>
     public void ShowImage(GameObject item)
     {
-        string imageUrl;
-        if (!listItem.TryGetValue(item, out imageUrl))
-        {
-            return;
-        }
-
-        // A slower earlier load must not replace the picture just asked for.
-        if (popUpLoad != null)
-        {
-            StopCoroutine(popUpLoad);
-        }
-        popUpImage.sprite = null;
         helperManager.ShowPopUpImage();
-        popUpLoad = StartCoroutine(ImageLoader.SetImage(popUpImage, imageUrl));
+        StartCoroutine(ImageLoader.SetImage(popUpImage, listItem[item]));
     }
 
     private void ClearGallery()
