@@ -1,15 +1,16 @@
 #!/usr/bin/env bash
-# Starts the app (Example/) with the API stand-in on 127.0.0.1:${PORT:-5080}, in a fresh working
-# folder that holds copies of the database and the API data. Arguments go to the host (--vr).
+# Starts the app (Example/) with the API stand-in on 127.0.0.1:${PORT:-5080}, in the working
+# folder .run/, which keeps the database, the downloaded files and the API data between starts;
+# they are copied in only when not there yet. Arguments go to the host (--vr).
 set -e
 here=$(cd "$(dirname "$0")" && pwd)
 port=${PORT:-5080}
 dotnet build "$here/Example" -nologo -v q >/dev/null
 dotnet build "$here/stubs/ApiServer" -nologo -v q >/dev/null
-work=$(mktemp -d)
-cp -r "$here/stubs/ApiServer/data" "$work/data"
+work="$here/.run"
 mkdir -p "$work/Assets/StreamingAssets"
-cp "$here/Assets/StreamingAssets/kunkun.db" "$work/Assets/StreamingAssets/"
+[ -d "$work/data" ] || cp -r "$here/stubs/ApiServer/data" "$work/data"
+[ -f "$work/Assets/StreamingAssets/kunkun.db" ] || cp "$here/Assets/StreamingAssets/kunkun.db" "$work/Assets/StreamingAssets/"
 dotnet "$here/stubs/ApiServer/bin/Debug/net10.0/ApiServer.dll" "$port" "$work/data" >/dev/null &
 server=$!
 trap "kill $server" EXIT

@@ -21,7 +21,7 @@ public class DetailProjectManager : MonoBehaviour
         textName.text = project.name;
         textClient.text = project.client_name;
         textDate.text = project.project_date_string;
-        textDescription.text = project.description;
+        textDescription.text = project.description.Replace("*br*", "\n");
         StartCoroutine(ImageLoader.SetImage(imageCover, "file://" + project.image_url));
     }
 }

@@ -534,6 +534,7 @@ public class ListProjectManager : MonoBehaviour
 	{
 		indexObject360 = 0;
 		indexImage360 = 0;
+		typePanelWarning = string.Empty;
 		var project = dbManager.GetProjectWithSpesificId(idProject.text);
 		// Projects not yet downloaded fetch their detail to start the download. Downloaded ones
 		// open the detail page instead, after clearing the cards and storing the id in

@@ -53,9 +53,14 @@ public class AppSceneTests : AppSession
         Assert.False(Shown("Canvas/PageHome"));
 
         DownloadProject(Garden);
+        // The next start, as start.sh makes it, runs the API stand-in again on the same data.
+        server.Dispose();
+        using var restarted = new ApiServer.Server(server.Port, Path.Combine(folder, "data"));
+        restarted.Start();
         Host.Start(false);
         Assert.True(Shown("Canvas/PageHome"));
         Assert.Equal("LOGIN SUCCESS", Toast);
+        Assert.Equal("3", Print("PageHomeManager.listSlider.Count")); // the stored token still counts
 
         Run("HelperManager.ChangeMenu PageListProyek");
         Run("ListProjectManager.DownloadProject " + Id(Garden));
@@ -209,6 +214,12 @@ public class AppSceneTests : AppSession
         Assert.Contains("p1_layout.jpg", row.json_layout);
         Assert.True(Shown(On(Garden, "Description/ContButtonDetail")));
         Assert.False(Shown(On(Garden, "Description/ButtonDownload")));
+
+        // An update cancelled with No leaves the next download's toast as it is.
+        Run("ListProjectManager.ShowPanelWarningUpdate " + Id(Garden));
+        Run("ListProjectManager.HidePanelWarning");
+        Run("ListProjectManager.DownloadProject " + Id("Blue Ocean Apartment"));
+        Assert.Equal("PROJECT DOWNLOADED", Toast);
     }
 
     // 10
@@ -220,6 +231,7 @@ public class AppSceneTests : AppSession
         Assert.False(Shown("Canvas/PageListProyek"));
         Assert.Equal(Garden, Print("DetailProjectManager.textName.text"));
         Assert.Equal("Budi Santoso", Print("DetailProjectManager.textClient.text"));
+        Assert.Equal("A bright family house with a garden view from every room.\nOpen living room and a modern kitchen with warm lights at night.", Print("DetailProjectManager.textDescription.text"));
         Assert.Equal("p1_cover.jpg", Print("DetailProjectManager.imageCover.sprite.name"));
     }
 
@@ -292,7 +304,7 @@ public class AppSceneTests : AppSession
 
     // 15, 16
     [Theory]
-    [InlineData("PageAboutUs", "PageAboutUsManager.textAboutUs.text", "Kunkun Interior Studio\nWe design homes, offices and villas and show them to our clients as 360 degree pictures.\n2015")]
+    [InlineData("PageAboutUs", "PageAboutUsManager.textAboutUs.text", "Teras Interior Studio\nWe design homes, offices and villas and show them to our clients as 360 degree pictures.\n2015")]
     [InlineData("PageContactUs", "PageContactUsManager.textContactUs.text", "+62 21 555 0101\nhello@studio.example\nJalan Melati 12, Jakarta")]
     public void InfoPages_ShowServerEntries(string page, string text, string expected)
     {

@@ -23,18 +23,20 @@ public partial class Server
         var data = LoadData();
         var users = data["users"].Arr();
 
-        if (path == "/api/login") return Login(users, ReadForm(req));
+        if (path == "/api/login") return Login(data, users, ReadForm(req));
         if (path == "/api/passwordReset") return PasswordReset(users, ReadForm(req));
 
         // Every other endpoint: an empty token is a guest, a token that is no user's current one is refused.
+        // A user's current token is kept in data.json, so a session outlives a restart of the server.
         string token = req.Headers["token"] ?? "";
-        string user = token == "" ? null : tokens.FirstOrDefault(p => p.Value == token).Key;
+        string user = token == "" ? null : users.FirstOrDefault(x => S(x["token"]) == token) is JsonNode u ? S(u["user"]) : null;
         if (token != "" && user == null) return Error("not_authorized", "Token is not valid");
 
         if (path == "/api/logout")
         {
             if (user == null) return Error("not_authorized", "Not signed in");
-            tokens.Remove(user);
+            users.First(x => S(x["user"]) == user).AsObject().Remove("token");
+            SaveData(data);
             return Success("Logout success");
         }
         if (path == "/api/passwordUpdate") return PasswordUpdate(data, users, user, ReadForm(req));
@@ -62,13 +64,14 @@ public partial class Server
         return Error("not_found", "Unknown endpoint " + path);
     }
 
-    JsonObject Login(JsonArray users, Dictionary<string, string> form)
+    JsonObject Login(JsonObject data, JsonArray users, Dictionary<string, string> form)
     {
         var u = users.FirstOrDefault(x => S(x["user"]) == form.GetValueOrDefault("username", "") && S(x["user"]) != "");
         if (u == null) return Error("user_not_found", "User not found");
         if (S(u["password"]) != form.GetValueOrDefault("password", "")) return Error("login_error", "Wrong username or password");
         string token = RandomNumberGenerator.GetHexString(40, true);
-        tokens[S(u["user"])] = token;
+        u["token"] = token;
+        SaveData(data);
         var perms = new JsonArray();
         foreach (var p in u["permission"].Arr()) perms.Add(S(p));
         return new JsonObject { ["status"] = "SUCCESS", ["message"] = "Login success", ["token"] = token, ["user"] = S(u["user"]), ["name"] = S(u["name"]), ["permission"] = perms };

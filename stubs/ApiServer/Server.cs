@@ -15,7 +15,6 @@ public partial class Server : IDisposable
 
     readonly string dataDir;
     readonly HttpListener listener = new();
-    readonly Dictionary<string, string> tokens = new(); // user -> current token
     Thread thread;
 
     public int Port { get; }
