@@ -267,13 +267,14 @@ public static class Scenes
 
         GameObject menu = moveMenu.menuFloating;
         Button(fm, floating, "btn_show_menu", 0f, -80f, 250f);
-        Button(fm, menu, "btn_close_menu", 0f, 30f, 0f);
-        fm.textStyleMenu = Label(Button(fm, menu, "IconMenu-Style", -60f, 0f, 0f), "Text", "Styles");
-        fm.textLayoutMenu = Label(Button(fm, menu, "IconMenu-Layout", -30f, 0f, 0f), "Text", "Layout");
-        fm.textSettingMenu = Label(Button(fm, menu, "IconMenu-Settings", 0f, 0f, 0f), "Text", "Settings");
-        fm.textHelperMenu = Label(Button(fm, menu, "IconMenu-Help", 30f, 0f, 0f), "Text", "Help");
-        fm.textQuitMenu = Label(Button(fm, menu, "IconMenu-Quit", 60f, 0f, 0f), "Text", "Quit");
-        GameObject dayNight = Button(fm, menu, "IconMenu-SiangMalam", 90f, 0f, 0f);
+        Button(fm, menu, "btn_close_menu", 0f, 50f, 0f); // above the sub-menus' row
+        // The icons lie within VrMouseController's 15 degrees of the menu's yaw, so each can be gazed at.
+        fm.textStyleMenu = Label(Button(fm, menu, "IconMenu-Style", -62.5f, 0f, 0f), "Text", "Styles");
+        fm.textLayoutMenu = Label(Button(fm, menu, "IconMenu-Layout", -37.5f, 0f, 0f), "Text", "Layout");
+        fm.textSettingMenu = Label(Button(fm, menu, "IconMenu-Settings", -12.5f, 0f, 0f), "Text", "Settings");
+        fm.textHelperMenu = Label(Button(fm, menu, "IconMenu-Help", 12.5f, 0f, 0f), "Text", "Help");
+        fm.textQuitMenu = Label(Button(fm, menu, "IconMenu-Quit", 37.5f, 0f, 0f), "Text", "Quit");
+        GameObject dayNight = Button(fm, menu, "IconMenu-SiangMalam", 62.5f, 0f, 0f);
         fm.iconSiangMalam = dayNight.GetComponent<Image>();
         fm.textSiangMalam = Label(dayNight, "Text");
         fm.textInfoMenu = Label(menu, "TextInfoMenu");

@@ -128,7 +128,7 @@ public class FloatingMenuManager : MonoBehaviour {
         dbManager.LoadDBAt360Scene();
         GetCurrentProject();
         textInfoRotateSpeed.text = (swipeRotation.turnSpeed * 10f) + " %";
-        textInfoVolume.text = (audioSource.volume * 100f) + " %";
+        textInfoVolume.text = Mathf.RoundToInt(audioSource.volume * 100f) + " %";
     }
 
     private void Update() {
@@ -1134,7 +1134,7 @@ public class FloatingMenuManager : MonoBehaviour {
                 audioSource.volume -= 0.05f;
             }
         }
-        textInfoVolume.text = (audioSource.volume * 100f) + " %";
+        textInfoVolume.text = Mathf.RoundToInt(audioSource.volume * 100f) + " %";
     }
 
     private void ChangeSimulationVr() {

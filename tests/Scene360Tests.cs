@@ -93,6 +93,14 @@ public class Scene360Tests : AppSession
         Assert.False(Shown(Menu + "ContainerStyleMenu"));
         Assert.Equal("Styles", Text(Menu + "IconMenu-Style/Text"));
         Assert.Equal("p1_living_rustic_siang.jpg", Picture());
+
+        // The kitchen's only style sits in the middle of the row, where nothing else is in the way of the gaze.
+        Run("tap " + ToKitchen);
+        Run("head 14 0");
+        Run("tap " + Menu + "IconMenu-Style");
+        Run("look " + Menu + "ContainerStyleMenu/BoxStyle-12/MenuStyleRoom-121");
+        Run("wait 2");
+        Assert.False(Shown(Menu + "ContainerStyleMenu"));
     }
 
     [Fact]
@@ -131,13 +139,16 @@ public class Scene360Tests : AppSession
         Assert.Equal("50 %", Text(Settings + "TextRotateSpeed"));
         Assert.Equal("50 %", Text(Settings + "TextVolume"));
         Run("tap " + Settings + "IconMenu-RotateSpeedUp");
-        Run("tap " + Settings + "IconMenu-VolumeDown");
         Assert.Equal("55 %", Text(Settings + "TextRotateSpeed"));
-        Assert.Equal("45 %", Text(Settings + "TextVolume"));
         Run("tap " + Settings + "IconMenu-RotateSpeedDown");
-        Run("tap " + Settings + "IconMenu-VolumeUp");
         Assert.Equal("50 %", Text(Settings + "TextRotateSpeed"));
-        Assert.Equal("50 %", Text(Settings + "TextVolume"));
+        Run("tap " + Settings + "IconMenu-VolumeUp");
+        Run("tap " + Settings + "IconMenu-VolumeUp");
+        Assert.Equal("60 %", Text(Settings + "TextVolume"));
+        for (int i = 0; i < 4; i++) Run("tap " + Settings + "IconMenu-VolumeDown");
+        Assert.Equal("40 %", Text(Settings + "TextVolume"));
+        for (int i = 0; i < 8; i++) Run("tap " + Settings + "IconMenu-VolumeDown");
+        Assert.Equal("0 %", Text(Settings + "TextVolume"));
         Run("tap " + Settings + "IconMenu-VRSimulation");
         Assert.True(Shown(Settings + "IconMenu-VRSimulation/on"));
         Run("gyro 0 -2 0");
@@ -198,14 +209,28 @@ public class Scene360Tests : AppSession
         Assert.False(Shown("FloatingMenu/MenuFloating"));
         Run("tap FloatingMenu/btn_show_menu");
         Assert.True(Shown("FloatingMenu/MenuFloating"));
+
+        // The locked menu's icons turned with it: the outermost one and Settings can be gazed at.
+        Run("look " + Menu + "IconMenu-SiangMalam");
+        Run("wait 2");
+        Assert.Equal("Day", Text(Menu + "IconMenu-SiangMalam/Text"));
+        Run("head 10 105"); // the backdrop between the icons ends the hover
+        Run("look " + Menu + "IconMenu-Settings");
+        Run("wait 2");
+        Assert.True(Shown(Menu + "ContainerSettingsMenu"));
+        Assert.Equal("100", Print("MoveMenu.transform.eulerAngles.y"));
     }
 
     [Fact]
     public void SwipeTurnsTheViewAtTurnSpeed()
     {
         Open();
-        Run("drag 4 0");
-        Assert.Equal("20", Print("SwipeRotation.transform.eulerAngles.y"));
+        Run("drag 28.6 0");
+        Assert.Equal("143", Print("SwipeRotation.transform.eulerAngles.y"));
+        // The kitchen pin is now straight ahead of the head.
+        Run("head -4.57 0");
+        Run("wait 2");
+        Assert.True(Shown(Kitchen));
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Google VR's GvrCardboardHelpers: Recenter turns the head (main camera) back to yaw 0.
+// Stand-in for Google VR's GvrCardboardHelpers: Recenter turns the head (main camera) back to yaw 0 inside its container.
 using UnityEngine;
 
 public static class GvrCardboardHelpers
@@ -6,6 +6,6 @@ public static class GvrCardboardHelpers
     public static void Recenter()
     {
         Transform head = Camera.main.transform;
-        head.eulerAngles = new Vector3(head.eulerAngles.x, 0f, head.eulerAngles.z);
+        head.localEulerAngles = new Vector3(head.localEulerAngles.x, 0f, head.localEulerAngles.z);
     }
 }

@@ -38,7 +38,7 @@ namespace UnityEngine
             to.localPosition = from.localPosition;
             to.localScale = from.localScale;
             to.localRotation = from.localRotation;
-            to.eulerAngles = from.eulerAngles;
+            to.localEulerAngles = from.localEulerAngles;
             if (from is RectTransform rf && to is RectTransform rt)
             {
                 rt.offsetMin = rf.offsetMin;

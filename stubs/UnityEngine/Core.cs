@@ -163,7 +163,7 @@ namespace UnityEngine
     {
         Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
-        Vector3 euler;
+        Vector3 localEuler;
 
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
@@ -173,35 +173,52 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            Vector3 world = position;
+            Vector3 world = position, worldAngles = eulerAngles;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
-            if (worldPositionStays) position = world;
+            if (worldPositionStays) { position = world; eulerAngles = worldAngles; }
         }
 
-        /// <summary>World position: the parent's world position plus the local one (no parent rotation or scale).</summary>
+        // Parents here only turn about y, so a parent's world rotation is taken as its yaw alone.
+        float ParentYaw => parentTransform?.eulerAngles.y ?? 0f;
+
+        /// <summary>World position: the parent's world position plus the local one turned by the parent's yaw (no scale).</summary>
         public Vector3 position
         {
-            get => (parentTransform?.position ?? Vector3.zero) + localPosition;
-            set => localPosition = value - (parentTransform?.position ?? Vector3.zero);
+            get => (parentTransform?.position ?? Vector3.zero) + TurnY(localPosition, ParentYaw);
+            set => localPosition = TurnY(value - (parentTransform?.position ?? Vector3.zero), -ParentYaw);
         }
 
+        public Vector3 localEulerAngles
+        {
+            get => localEuler;
+            set => localEuler = new Vector3(Mathf.Repeat(value.x, 360f), Mathf.Repeat(value.y, 360f), Mathf.Repeat(value.z, 360f));
+        }
+
+        /// <summary>World angles: the local ones turned by the parent's yaw.</summary>
         public Vector3 eulerAngles
         {
-            get => euler;
-            set => euler = new Vector3(Mathf.Repeat(value.x, 360f), Mathf.Repeat(value.y, 360f), Mathf.Repeat(value.z, 360f));
+            get => new Vector3(localEuler.x, Mathf.Repeat(localEuler.y + ParentYaw, 360f), localEuler.z);
+            set => localEulerAngles = value - new Vector3(0f, ParentYaw, 0f);
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle) => eulerAngles = euler + new Vector3(xAngle, yAngle, zAngle);
+        public void Rotate(float xAngle, float yAngle, float zAngle) => localEulerAngles = localEuler + new Vector3(xAngle, yAngle, zAngle);
 
-        /// <summary>Turns a direction by roll, then pitch, then yaw, as Unity applies Euler angles.</summary>
+        static Vector3 TurnY(Vector3 v, float yaw)
+        {
+            float y = yaw * Mathf.Deg2Rad;
+            return new Vector3(v.x * MathF.Cos(y) + v.z * MathF.Sin(y), v.y, -v.x * MathF.Sin(y) + v.z * MathF.Cos(y));
+        }
+
+        /// <summary>Turns a direction by the world roll, then pitch, then yaw, as Unity applies Euler angles.</summary>
         public Vector3 TransformDirection(Vector3 d)
         {
-            float z = euler.z * Mathf.Deg2Rad, x = euler.x * Mathf.Deg2Rad, y = euler.y * Mathf.Deg2Rad;
+            Vector3 euler = eulerAngles;
+            float z = euler.z * Mathf.Deg2Rad, x = euler.x * Mathf.Deg2Rad;
             var r = new Vector3(d.x * MathF.Cos(z) - d.y * MathF.Sin(z), d.x * MathF.Sin(z) + d.y * MathF.Cos(z), d.z);
             r = new Vector3(r.x, r.y * MathF.Cos(x) - r.z * MathF.Sin(x), r.y * MathF.Sin(x) + r.z * MathF.Cos(x));
-            return new Vector3(r.x * MathF.Cos(y) + r.z * MathF.Sin(y), r.y, -r.x * MathF.Sin(y) + r.z * MathF.Cos(y));
+            return TurnY(r, euler.y);
         }
 
         public void LookAt(Transform target) => LookAt(target.position);

@@ -147,8 +147,11 @@ namespace UnityEngine
             foreach (MonoBehaviour b in target.components.OfType<MonoBehaviour>().Where(b => b.isActiveAndEnabled).ToList()) Call(b, "OnMouseDown");
         }
 
-        /// <summary>Turns the head (the main camera) to a pitch (positive looks down) and a yaw.</summary>
-        public static void Head(float pitch, float yaw) => Camera.main.transform.eulerAngles = new Vector3(pitch, yaw, 0f);
+        /// <summary>
+        /// Turns the head (the main camera) to a pitch (positive looks down) and a yaw, inside its
+        /// container, as head tracking does.
+        /// </summary>
+        public static void Head(float pitch, float yaw) => Camera.main.transform.localEulerAngles = new Vector3(pitch, yaw, 0f);
 
         public static void LookAt(GameObject target) => Camera.main.transform.LookAt(target.transform);
 

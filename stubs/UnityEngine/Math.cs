@@ -91,6 +91,7 @@ namespace UnityEngine
         public const float Rad2Deg = (float)(180.0 / Math.PI);
         public static float Abs(float f) => Math.Abs(f);
         public static float Clamp01(float v) => v < 0f ? 0f : (v > 1f ? 1f : v);
+        public static int RoundToInt(float f) => (int)Math.Round(f);
         public static float Repeat(float t, float length) => Math.Clamp(t - (float)Math.Floor(t / length) * length, 0f, length);
 
         /// <summary>Signed shortest difference between two angles, in -180..180.</summary>
