@@ -29,17 +29,17 @@ public partial class Server
         // Every other endpoint: an empty token is a guest, a token that is no user's current one is refused.
         // A user's current token is kept in data.json, so a session outlives a restart of the server.
         string token = req.Headers["token"] ?? "";
-        string user = token == "" ? null : users.FirstOrDefault(x => S(x["token"]) == token) is JsonNode u ? S(u["user"]) : null;
-        if (token != "" && user == null) return Error("not_authorized", "Token is not valid");
+        JsonNode account = token == "" ? null : users.FirstOrDefault(x => S(x["token"]) == token);
+        if (token != "" && account == null) return Error("not_authorized", "Token is not valid");
 
         if (path == "/api/logout")
         {
-            if (user == null) return Error("not_authorized", "Not signed in");
-            users.First(x => S(x["user"]) == user).AsObject().Remove("token");
+            if (account == null) return Error("not_authorized", "Not signed in");
+            account.AsObject().Remove("token");
             SaveData(data);
             return Success("Logout success");
         }
-        if (path == "/api/passwordUpdate") return PasswordUpdate(data, users, user, ReadForm(req));
+        if (path == "/api/passwordUpdate") return PasswordUpdate(data, account, ReadForm(req));
 
         string[] parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries); // "api", ...
         var projects = data["projects"].Arr();
@@ -85,9 +85,8 @@ public partial class Server
         return new JsonObject { ["status"] = "SUCCESS", ["message"] = "A reset link was sent", ["email"] = S(u["email"]) };
     }
 
-    JsonObject PasswordUpdate(JsonObject data, JsonArray users, string user, Dictionary<string, string> form)
+    JsonObject PasswordUpdate(JsonObject data, JsonNode u, Dictionary<string, string> form)
     {
-        var u = user == null ? null : users.FirstOrDefault(x => S(x["user"]) == user);
         if (u == null) return Error("not_authorized", "Not signed in");
         if (S(u["password"]) != form.GetValueOrDefault("password_old", "")) return Error("wrong_password", "Old password is wrong");
         string pw = form.GetValueOrDefault("password", "");
