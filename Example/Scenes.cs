@@ -267,7 +267,7 @@ public static class Scenes
 
         GameObject menu = moveMenu.menuFloating;
         Button(fm, floating, "btn_show_menu", 0f, -80f, 250f);
-        Button(fm, menu, "btn_close_menu", 0f, 50f, 0f); // above the sub-menus' row
+        Button(fm, menu, "btn_close_menu", 0f, 48f, 0f); // above the sub-menus' row, below the straight-ahead line of sight
         // The icons lie within VrMouseController's 15 degrees of the menu's yaw, so each can be gazed at.
         fm.textStyleMenu = Label(Button(fm, menu, "IconMenu-Style", -62.5f, 0f, 0f), "Text", "Styles");
         fm.textLayoutMenu = Label(Button(fm, menu, "IconMenu-Layout", -37.5f, 0f, 0f), "Text", "Layout");

@@ -77,7 +77,8 @@ public class Scene360Tests : AppSession
         Run("tap " + Sofa);
         Assert.True(Shown(Sofa + "/Property/Deskripsi"));
         Assert.Equal("Teak wood sofa with linen cushions made by a local craftsman", Text(Sofa + "/Property/Deskripsi/Canvas/Image/Text"));
-        Run("tap " + Sofa);
+        Run("look " + Sofa);
+        Run("wait 3");
         Assert.False(Shown(Sofa + "/Property/Deskripsi"));
     }
 
