@@ -8,17 +8,11 @@ using UnityEngine.UI;
 /// <summary>
 /// Wraps every call to the web service in a coroutine. Each public method shows the loading panel
 /// and then starts the request. The matching coroutine hides the panel on most paths and hands a
-/// parsed response to the calling manager. All requests share the single www field, so overlapping
-/// requests overwrite each other's handle.
+/// parsed response to the calling manager. Each coroutine keeps its own request, so overlapping
+/// requests each read their own response.
 /// </summary>
 public class ApiConnection : MonoBehaviour
 {
-    /// <summary>
-    /// Holds the most recent request only. Each coroutine reads it after its own yield, so a second
-    /// request started before the first finishes makes the first coroutine read the second one's
-    /// result.
-    /// </summary>
-    WWW www;
     public GameObject loadingPanel;
     public DatabaseSqlLiteManager dbManager;
     public Text textInfoLoading;
@@ -57,7 +51,7 @@ public class ApiConnection : MonoBehaviour
         form.AddField("password", password);
         byte[] rawData = form.data;
 
-        www = new WWW(url, rawData, headers);
+        WWW www = new WWW(url, rawData, headers);
 
         yield return www;
 
@@ -67,10 +61,8 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                // Strips every backslash before parsing, which also removes JSON escape sequences.
-                // A quote escaped inside a string value therefore ends the string early and
-                // parsing throws into the catch below.
-                hasil = www.text.Replace(@"\", "");
+                // Only raw line breaks are stripped; JSON escape sequences are left for the parser.
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResLoginJson resLogin = JsonConvert.DeserializeObject<ResLoginJson>(hasil);
@@ -146,7 +138,7 @@ public class ApiConnection : MonoBehaviour
         // would not make a POST.
         form.AddField(string.Empty, string.Empty);
         byte[] rawData = form.data;
-        www = new WWW(url, rawData, headers);
+        WWW www = new WWW(url, rawData, headers);
 
         yield return www;
 
@@ -156,7 +148,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResLogoutJson resLogout = JsonConvert.DeserializeObject<ResLogoutJson>(hasil);
@@ -219,7 +211,7 @@ public class ApiConnection : MonoBehaviour
         form.AddField("email", email);
         byte[] rawData = form.data;
 
-        www = new WWW(url, rawData, headers);
+        WWW www = new WWW(url, rawData, headers);
 
         yield return www;
 
@@ -229,7 +221,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 // Only SUCCESS reaches ForgotPasswordManager. Other error codes besides
@@ -287,7 +279,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/project?offset={1}&limit=100", urlApi, offset);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -297,7 +289,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListProjectJson resListProject = JsonConvert.DeserializeObject<ResListProjectJson>(hasil);
@@ -363,7 +355,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/project?offset={1}&limit=100", urlApi, offset);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -373,7 +365,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListProjectJson resListProject = JsonConvert.DeserializeObject<ResListProjectJson>(hasil);
@@ -436,7 +428,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/project?load_more={1}&limit=100", urlApi, listId);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -446,7 +438,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListProjectJson resListProject = JsonConvert.DeserializeObject<ResListProjectJson>(hasil);
@@ -505,7 +497,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/project/{1}", urlApi, idProject);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -515,7 +507,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
                 // Only the detail view turns the server's *br* marker into a real newline. It runs
                 // after the newline strip above, so these line breaks survive parsing as literal
@@ -582,7 +574,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/project/{1}", urlApi, idProject);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -592,7 +584,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResProjectDetailJson resListProjectDetail = JsonConvert.DeserializeObject<ResProjectDetailJson>(hasil);
@@ -652,7 +644,7 @@ public class ApiConnection : MonoBehaviour
         // fetched here.
         string url = string.Format("{0}/api/projectGallery/{1}?limit=15", urlApi, id);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -662,7 +654,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListGallery2D resListgallery2D = JsonConvert.DeserializeObject<ResListGallery2D>(hasil);
@@ -726,7 +718,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/config/about", urlApi);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -736,7 +728,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResConfig resAbout = JsonConvert.DeserializeObject<ResConfig>(www.text);
@@ -791,7 +783,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/config/contact", urlApi);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -801,7 +793,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResConfig resContactUs = JsonConvert.DeserializeObject<ResConfig>(hasil);
@@ -856,7 +848,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/news?limit=100", urlApi);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -866,7 +858,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResNews resNews = JsonConvert.DeserializeObject<ResNews>(www.text);
@@ -935,7 +927,7 @@ public class ApiConnection : MonoBehaviour
 
         byte[] rawData = form.data;
 
-        www = new WWW(url, rawData, headers);
+        WWW www = new WWW(url, rawData, headers);
 
         yield return www;
 
@@ -945,7 +937,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 Debug.Log(hasil);
@@ -953,7 +945,7 @@ public class ApiConnection : MonoBehaviour
                 ResUpdatePassword resUpPas = JsonConvert.DeserializeObject<ResUpdatePassword>(hasil);
 
                 // Only SUCCESS reaches PageSettingManager. A wrong old password or another error
-                // code closes the panel with no message.
+                // code shows the server's message.
                 if (resUpPas.status == "SUCCESS")
                 {
                     psM.CallbackUpdatePassword(resUpPas);
@@ -962,6 +954,10 @@ public class ApiConnection : MonoBehaviour
                 {
                     toastManager.ShowToast("error", "Account used on other devices");
                     logoutManager.CleanDataForLogout();
+                }
+                else
+                {
+                    toastManager.ShowToast("error", resUpPas.message);
                 }
 
                 HideLoadingPanel();
@@ -1003,7 +999,7 @@ public class ApiConnection : MonoBehaviour
 
         string url = string.Format("{0}/api/project?limit=5", urlApi);
 
-        www = new WWW(url, null, headers);
+        WWW www = new WWW(url, null, headers);
 
         yield return www;
 
@@ -1013,7 +1009,7 @@ public class ApiConnection : MonoBehaviour
             {
                 string hasil = string.Empty;
 
-                hasil = www.text.Replace(@"\", "");
+                hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 Debug.Log(hasil);

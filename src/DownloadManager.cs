@@ -55,6 +55,8 @@ public class DownloadManager : MonoBehaviour
                 // imageName and the URL's file name are not used.
                 string path = Application.persistentDataPath + "/picture.jpg";
                 Debug.Log(path);
+                // A failed request keeps the saved picture and goes to the error below.
+                if (!string.IsNullOrEmpty(www.error)) throw new System.Exception(www.error);
                 byte[] pdfAsBytes = www.bytes;
                 File.WriteAllBytes(path, pdfAsBytes);
                 textInfo.text += "\n path : " + path;
@@ -62,9 +64,8 @@ public class DownloadManager : MonoBehaviour
             }
             catch (System.Exception e)
             {
-                // The loading panel stays visible on failure, because only FinishDownload hides
-                // it.
                 textInfo.text = "error : " + e.Message;
+                FinishDownload();
             }
         }
     }

@@ -264,10 +264,10 @@ public class FloatingMenuManager : MonoBehaviour {
 
         if (IsOdd(len) == true) {
             // Worked example: with len 3, posX = -(1) * 60 = -60, so the buttons sit at -60, 0 and
-            // 60. With len 4, posX = -(2) * 30 = -60, and the buttons step by 60 from there.
+            // 60. With len 4, posX = -(2) * 60 + 30 = -90, so they sit at -90, -30, 30 and 90.
             posX = -(len / 2) * spaceX;
         } else {
-            posX = -(len / 2) * (spaceX / 2);
+            posX = -(len / 2) * spaceX + spaceX / 2;
         }
 
         // The box is created and registered even when the room has no day styles, so every room
@@ -336,7 +336,7 @@ public class FloatingMenuManager : MonoBehaviour {
             // The same centring as the day menu, but computed from the "_malam" count.
             posX = -(len / 2) * spaceX;
         } else {
-            posX = -(len / 2) * (spaceX / 2);
+            posX = -(len / 2) * spaceX + spaceX / 2;
         }
 
         GameObject boxStyleMalamInstantiate = Instantiate<GameObject>(boxStyleMalam);

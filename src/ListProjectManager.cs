@@ -222,6 +222,7 @@ public class ListProjectManager : MonoBehaviour
 			{
 				Debug.Log(e.Message+" - "+project.image_url);
 				textInfo.text = e.Message+" - "+project.image_url;	
+				CheckIndex(index);
 			}
 		}
 	}
@@ -284,6 +285,7 @@ public class ListProjectManager : MonoBehaviour
 			{
 				Debug.Log(e.Message+" - "+project.imagethumb_url);
 				textInfo.text = e.Message+" - "+project.imagethumb_url;	
+				CheckIndex(index);
 			}
 		}
 	}
@@ -730,6 +732,8 @@ public class ListProjectManager : MonoBehaviour
 			{
 				Debug.Log(e.Message+" - "+Image360.image_url);
 				textInfo.text = e.Message+" - "+Image360.image_url;	
+				apiConnection.HideLoadingPanel();
+				toastManager.ShowToast("error", "Connection lost, please try again");
 			}
 		}
 	}
@@ -756,7 +760,7 @@ public class ListProjectManager : MonoBehaviour
 				Image360.thumbnail_url = localSavePath;
 				
 				// The index advances only after the thumbnail is written. A failure here stops the
-				// chain, and EditProject360 is never reached.
+				// chain, and EditProject360 is never reached; the catch ends the loading.
 				listImage360Array.Add(Image360);
 				
 				indexImage360++;
@@ -769,6 +773,8 @@ public class ListProjectManager : MonoBehaviour
 			{
 				Debug.Log(e.Message+" - "+Image360.thumbnail_url);
 				textInfo.text = e.Message+" - "+Image360.thumbnail_url;	
+				apiConnection.HideLoadingPanel();
+				toastManager.ShowToast("error", "Connection lost, please try again");
 			}
 		}
 	}
@@ -925,6 +931,8 @@ public class ListProjectManager : MonoBehaviour
 			{
 				Debug.Log(e.Message+" - "+project.image_url);
 				textInfo.text = e.Message+" - "+project.image_url;	
+				apiConnection.HideLoadingPanel();
+				toastManager.ShowToast("error", "Connection lost, please try again");
 			}
 		}
 	}
@@ -1006,6 +1014,8 @@ public class ListProjectManager : MonoBehaviour
 			{
 				Debug.Log(e.Message+" - "+project.imagethumb_url);
 				textInfo.text = e.Message+" - "+project.imagethumb_url;	
+				apiConnection.HideLoadingPanel();
+				toastManager.ShowToast("error", "Connection lost, please try again");
 			}
 		}
 	}

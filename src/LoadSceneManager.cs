@@ -12,13 +12,12 @@ public class LoadSceneManager : MonoBehaviour {
     public GameObject loadingPanel;
 	
 	/// <summary>
-	/// Any non-empty sceneName triggers a load, but the scene loaded is always "Scene360", not
-	/// sceneName.
+	/// Any non-empty sceneName triggers a load of that scene.
 	/// </summary>
 	void Start () {
         if (!string.IsNullOrEmpty(sceneName))
         {
-            LoadScene("Scene360");    
+            LoadScene(sceneName);    
         }
 	}
 

@@ -50,9 +50,9 @@ public class VrMouseController : MonoBehaviour
 
         if (isSimulationVr)
         {
-            // Runs only in simulation mode, rotating by this frame's gyro rates with x and y
-            // negated.
-            transform.Rotate(-Input.gyro.rotationRate.x, -Input.gyro.rotationRate.y, Input.gyro.rotationRate.z);
+            // Runs only in simulation mode, turning by the gyro rates (radians per second) over
+            // this frame's time, with x and y negated.
+            transform.Rotate(-Input.gyro.rotationRate.x * Mathf.Rad2Deg * Time.deltaTime, -Input.gyro.rotationRate.y * Mathf.Rad2Deg * Time.deltaTime, Input.gyro.rotationRate.z * Mathf.Rad2Deg * Time.deltaTime);
         }
 
     }

@@ -226,11 +226,12 @@ public class AppSceneTests : AppSession
     [Fact]
     public void OpenDownloadedProject_ShowsDetail()
     {
+        EditData(d => d["projects"][0]["client_name"] = "Budi \"Pak Bud\" Santoso");
         OpenProject(Garden);
         Assert.True(Shown("Canvas/PageDetailProyek"));
         Assert.False(Shown("Canvas/PageListProyek"));
         Assert.Equal(Garden, Print("DetailProjectManager.textName.text"));
-        Assert.Equal("Budi Santoso", Print("DetailProjectManager.textClient.text"));
+        Assert.Equal("Budi \"Pak Bud\" Santoso", Print("DetailProjectManager.textClient.text"));
         Assert.Equal("A bright family house with a garden view from every room.\nOpen living room and a modern kitchen with warm lights at night.", Print("DetailProjectManager.textDescription.text"));
         Assert.Equal("p1_cover.jpg", Print("DetailProjectManager.imageCover.sprite.name"));
     }
@@ -293,7 +294,16 @@ public class AppSceneTests : AppSession
     [Fact]
     public void HomeSlider_ShowsProjectsInTurn()
     {
-        SignIn();
+        // The about page is opened while the slider's request, sent on the home page's first frame, is pending.
+        Run("type Canvas/PageSignIn/InputUsername andi");
+        Run("type Canvas/PageSignIn/InputPassword andi123");
+        Object.FindObjectOfType<LoginManager>().Login();
+        while (!Shown("Canvas/PageHome")) EngineHost.Step();
+        EngineHost.Step();
+        Run("HelperManager.ChangeMenu PageAboutUs");
+        Assert.StartsWith("Teras Interior Studio", Print("PageAboutUsManager.textAboutUs.text"));
+        Run("HelperManager.ChangeMenu PageHome");
+
         Assert.Equal("3", Print("PageHomeManager.listSlider.Count"));
         Assert.Equal("Sunset Villa", GameObject.Find("Canvas/PageHome/Slider/ObjectSlider~3/Name").GetComponent<Text>().text);
         int Current() => Enumerable.Range(1, 3).Single(i => Shown("Canvas/PageHome/Slider/ObjectSlider~" + i));
@@ -359,6 +369,14 @@ public class AppSceneTests : AppSession
         Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "data", "Kunkun", "Sample360Image", "TheGreenGarden_LivingRoom.jpg")), File.ReadAllBytes(picture));
         Assert.Equal("Download\n path : " + picture, Print("DownloadManager.textInfo.text"));
         Assert.False(Shown("Canvas/LoadingPanel"));
+
+        // The server no longer has the picture: the saved one stays and the error is shown.
+        byte[] saved = File.ReadAllBytes(picture);
+        File.Delete(Path.Combine(folder, "data", "Kunkun", "Sample360Image", "TheGreenGarden_LivingRoom.jpg"));
+        Run("DownloadManager.StartDownloadFileImage360");
+        Assert.Equal(saved, File.ReadAllBytes(picture));
+        Assert.Equal("error : 404 Not Found", Print("DownloadManager.textInfo.text"));
+        Assert.False(Shown("Canvas/LoadingPanel"));
     }
 
     // 20
@@ -406,6 +424,9 @@ public class AppSceneTests : AppSession
         var fast = Object.FindObjectOfType<SuperBlur.SuperBlurFast>();
         Assert.Equal(Screen.height >> fast.downsample, fast.blurMaterial.mainTexture.height);
         Assert.Null(Camera.main.targetTexture);
+        fast.renderMode = SuperBlur.RenderMode.UI;
+        Run("wait 0.1");
+        Assert.Same(fast.blurMaterial.mainTexture, fast.UIMaterial.GetTexture(SuperBlur.Uniforms._BackgroundTexture));
     }
 
     // Rules and error paths
@@ -453,6 +474,34 @@ public class AppSceneTests : AppSession
         Run("HelperManager.ChangeMenu PageGallery2D");
         Assert.Equal("NO GALLERY FOR THIS PROJECT", Toast);
         Assert.DoesNotContain(GameObject.Find("Canvas/PageGallery2D/Container").transform.Cast<Transform>(), t => t.name.StartsWith("ObjectGallery~"));
+    }
+
+    [Fact]
+    public void PictureThatCannotBeSaved_EndsTheLoading()
+    {
+        // A picture field left empty on the server names the project's folder itself as the file.
+        EditData(d =>
+        {
+            d["projects"][1]["imagethumb"] = "";
+            d["projects"][0]["list_360"][1]["list_image"][1]["thumbnail"] = "";
+        });
+        SignIn();
+        Run("HelperManager.ChangeMenu PageListProyek");
+        Assert.False(Shown("Canvas/LoadingPanel"));
+        Assert.Equal("PROJECTS LIST DOWNLOADED", Toast);
+        Assert.Equal(new[] { "Sunset Villa", Garden }, CardNames());
+
+        Run("ListProjectManager.DownloadProject " + Id(Garden));
+        Assert.False(Shown("Canvas/LoadingPanel"));
+        Assert.Equal("CONNECTION LOST, PLEASE TRY AGAIN", Toast);
+        Assert.Equal("0", Db.GetProjectWithSpesificId("1").is_download);
+
+        Run("ListProjectManager.DownloadProject " + Id("Sunset Villa"));
+        EditData(d => d["projects"][2]["imagethumb"] = "");
+        Run("ListProjectManager.ShowPanelWarningUpdate " + Id("Sunset Villa"));
+        Run("ListProjectManager.ActionFromPanelWarning");
+        Assert.False(Shown("Canvas/LoadingPanel"));
+        Assert.Equal("CONNECTION LOST, PLEASE TRY AGAIN", Toast);
     }
 
     [Fact]

@@ -245,6 +245,13 @@ public class Scene360Tests : AppSession
         Assert.True(Shown("CameraContainer/Main Camera/HeaderFirst"));
         Run("wait 3");
         Assert.Equal("p1_living_modern_siang.jpg", Picture());
+
+        // A scene loader set up with another scene loads that one.
+        var loader = new GameObject("Loader").AddComponent<LoadSceneManager>();
+        loader.loadingPanel = new GameObject("Loading");
+        loader.sceneName = "App";
+        Run("wait 0.1");
+        Assert.Equal("App", EngineHost.CurrentScene);
     }
 
     [Fact]

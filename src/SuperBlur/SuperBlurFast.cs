@@ -49,6 +49,14 @@ namespace SuperBlur {
       if (renderMode == RenderMode.Background) {
         // A null destination makes the blit write to the screen.
         Blur(rt, null);
+      } else if (renderMode == RenderMode.UI) {
+        // The sharp frame goes to the screen, then the blurred copy feeds the UI material.
+        Graphics.Blit(rt, (RenderTexture)null);
+        Blur(rt, rt);
+        UIMaterial.SetTexture(Uniforms._BackgroundTexture, rt);
+      } else if (renderMode == RenderMode.OnlyUI) {
+        Blur(rt, rt);
+        UIMaterial.SetTexture(Uniforms._BackgroundTexture, rt);
       }
 
       // rt is taken in OnPreCull and returned here within the same frame.

@@ -93,13 +93,11 @@ public partial class Server : IDisposable
 
     static JsonObject Success(string message) => new() { ["status"] = "SUCCESS", ["message"] = message };
 
-    // Text of a data value as a plain string. Characters that a JSON writer would escape with a
-    // backslash are replaced, since the app strips every backslash before parsing.
+    // Text of a data value as a plain string.
     static string S(JsonNode n)
     {
         if (n == null) return "";
-        string s = n.GetValueKind() == JsonValueKind.String ? n.GetValue<string>() : n.ToJsonString();
-        return s.Replace("\r", "").Replace("\n", "*br*").Replace("\\", "/").Replace("\"", "'").Replace("\t", " ");
+        return n.GetValueKind() == JsonValueKind.String ? n.GetValue<string>() : n.ToJsonString();
     }
 
     static Dictionary<string, string> ParsePairs(string text)
