@@ -290,29 +290,29 @@ public class FloatingMenuManager : MonoBehaviour {
                 if (img360.style_name.Contains("_malam")) {
                     continue;
                 }
-                GameObject defPinpoinInstantiate = Instantiate(defStyleMenu, this.defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), this.containerStyleMenu.transform) as GameObject;
-                defPinpoinInstantiate.name = "MenuStyleRoom-" + img360.id_image;
-                RectTransform defPinpoinRec = defPinpoinInstantiate.GetComponent<RectTransform>();
-                defPinpoinRec.localPosition = new Vector3(posX, 8f, 0f);
-                defPinpoinRec.sizeDelta = new Vector2(50f, 55f);
-                defPinpoinRec.localScale = new Vector3(1f, 1f, 1f);
-                defPinpoinInstantiate.transform.parent = boxStyleInstantiate.transform;
-                defPinpoinInstantiate.SetActive(true);
+                GameObject styleMenuInstantiate = Instantiate(defStyleMenu, this.defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), this.containerStyleMenu.transform) as GameObject;
+                styleMenuInstantiate.name = "MenuStyleRoom-" + img360.id_image;
+                RectTransform styleMenuRect = styleMenuInstantiate.GetComponent<RectTransform>();
+                styleMenuRect.localPosition = new Vector3(posX, 8f, 0f);
+                styleMenuRect.sizeDelta = new Vector2(50f, 55f);
+                styleMenuRect.localScale = new Vector3(1f, 1f, 1f);
+                styleMenuInstantiate.transform.parent = boxStyleInstantiate.transform;
+                styleMenuInstantiate.SetActive(true);
 
                 posX += spaceX;
 
-                Image image2d = defPinpoinInstantiate.GetComponent<Image>();
-                TapObjectManager roomMenuTapObjectManager = defPinpoinInstantiate.GetComponent<TapObjectManager>();
-                roomMenuTapObjectManager.btnName = defPinpoinInstantiate.name;
+                Image image2d = styleMenuInstantiate.GetComponent<Image>();
+                TapObjectManager roomMenuTapObjectManager = styleMenuInstantiate.GetComponent<TapObjectManager>();
+                roomMenuTapObjectManager.btnName = styleMenuInstantiate.name;
                 roomMenuTapObjectManager.floatingMenuManager = this;
 
                 // The suffix is dropped so the button shows just the style name.
-                defPinpoinInstantiate.gameObject.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_siang", string.Empty);
+                styleMenuInstantiate.gameObject.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_siang", string.Empty);
 
                 StartCoroutine(IEnumeratorSetStyleMenuImage(image2d, img360.thumbnail_url));
 
                 image2d = null;
-                defPinpoinInstantiate = null;
+                styleMenuInstantiate = null;
                 // totalSiang counts day styles across all rooms, not per room. ChangeMenu relies
                 // on it to decide whether the style menu has anything to show.
                 totalSiang += 1;
@@ -357,29 +357,29 @@ public class FloatingMenuManager : MonoBehaviour {
                 if (img360.style_name.Contains("_siang")) {
                     continue;
                 }
-                GameObject defPinpoinInstantiate = Instantiate(defStyleMenu, this.defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), this.containerStyleMenu.transform) as GameObject;
-                defPinpoinInstantiate.name = "MenuStyleRoom-" + img360.id_image;
-                RectTransform defPinpoinRec = defPinpoinInstantiate.GetComponent<RectTransform>();
-                defPinpoinRec.localPosition = new Vector3(posX, 8f, 0f);
-                defPinpoinRec.sizeDelta = new Vector2(50f, 55f);
-                defPinpoinRec.localScale = new Vector3(1f, 1f, 1f);
+                GameObject styleMenuInstantiate = Instantiate(defStyleMenu, this.defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), this.containerStyleMenu.transform) as GameObject;
+                styleMenuInstantiate.name = "MenuStyleRoom-" + img360.id_image;
+                RectTransform styleMenuRect = styleMenuInstantiate.GetComponent<RectTransform>();
+                styleMenuRect.localPosition = new Vector3(posX, 8f, 0f);
+                styleMenuRect.sizeDelta = new Vector2(50f, 55f);
+                styleMenuRect.localScale = new Vector3(1f, 1f, 1f);
                 // Reparenting to the night box decides which container finally holds the button.
-                defPinpoinInstantiate.transform.parent = boxStyleMalamInstantiate.transform;
-                defPinpoinInstantiate.SetActive(true);
+                styleMenuInstantiate.transform.parent = boxStyleMalamInstantiate.transform;
+                styleMenuInstantiate.SetActive(true);
 
                 posX += spaceX;
 
-                Image image2d = defPinpoinInstantiate.GetComponent<Image>();
-                TapObjectManager roomMenuTapObjectManager = defPinpoinInstantiate.GetComponent<TapObjectManager>();
-                roomMenuTapObjectManager.btnName = defPinpoinInstantiate.name;
+                Image image2d = styleMenuInstantiate.GetComponent<Image>();
+                TapObjectManager roomMenuTapObjectManager = styleMenuInstantiate.GetComponent<TapObjectManager>();
+                roomMenuTapObjectManager.btnName = styleMenuInstantiate.name;
                 roomMenuTapObjectManager.floatingMenuManager = this;
 
-                defPinpoinInstantiate.gameObject.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_malam", string.Empty);
+                styleMenuInstantiate.gameObject.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_malam", string.Empty);
 
                 StartCoroutine(IEnumeratorSetStyleMenuImage(image2d, img360.thumbnail_url));
 
                 image2d = null;
-                defPinpoinInstantiate = null;
+                styleMenuInstantiate = null;
                 // totalMalam is the project-wide night style count, checked in ChangeMenu.
                 totalMalam += 1;
                 Resources.UnloadUnusedAssets();
@@ -729,8 +729,8 @@ public class FloatingMenuManager : MonoBehaviour {
 
     public void ShowHideDescriptionObject(string namePinpoin) {
         string descr = string.Empty;
-        bool flag = false;
-        GameObject goRoomSelected = null;
+        bool found = false;
+        GameObject goPinpoinSelected = null;
         // Looks the container up by its scene name "ContainerPinPoint", and only searches children
         // whose names contain "BoxPinPoin".
         GameObject pinpoinContainer = GameObject.Find("ContainerPinPoint");
@@ -741,24 +741,24 @@ public class FloatingMenuManager : MonoBehaviour {
                         // The ShowHide text object's content, "show" or "hide", stores the
                         // description's visibility state.
                         descr = pinpoinContainer.transform.GetChild(i).gameObject.transform.GetChild(j).transform.Find("Property/Deskripsi/Canvas/Image/ShowHide").gameObject.GetComponent<Text>().text;
-                        goRoomSelected = pinpoinContainer.transform.GetChild(i).gameObject.transform.GetChild(j).gameObject;
-                        flag = true;
+                        goPinpoinSelected = pinpoinContainer.transform.GetChild(i).gameObject.transform.GetChild(j).gameObject;
+                        found = true;
                         break;
                     }
                 }
-                if (flag == true) {
+                if (found == true) {
                     break;
                 }
             }
         }
 
-        if (flag == true) {
+        if (found == true) {
             if (descr == "show") {
-                goRoomSelected.transform.Find("Property/Deskripsi").gameObject.SetActive(false);
-                goRoomSelected.transform.Find("Property/Deskripsi/Canvas/Image/ShowHide").gameObject.GetComponent<Text>().text = "hide";
+                goPinpoinSelected.transform.Find("Property/Deskripsi").gameObject.SetActive(false);
+                goPinpoinSelected.transform.Find("Property/Deskripsi/Canvas/Image/ShowHide").gameObject.GetComponent<Text>().text = "hide";
             } else {
-                goRoomSelected.transform.Find("Property/Deskripsi").gameObject.SetActive(true);
-                goRoomSelected.transform.Find("Property/Deskripsi/Canvas/Image/ShowHide").gameObject.GetComponent<Text>().text = "show";
+                goPinpoinSelected.transform.Find("Property/Deskripsi").gameObject.SetActive(true);
+                goPinpoinSelected.transform.Find("Property/Deskripsi/Canvas/Image/ShowHide").gameObject.GetComponent<Text>().text = "show";
             }
         }
     }

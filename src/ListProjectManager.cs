@@ -459,13 +459,13 @@ public class ListProjectManager : MonoBehaviour
 	/// </summary>
 	private int CheckCountIEnumerable(IEnumerable IEnum)
 	{
-		var num = 0;
+		var count = 0;
 		foreach (var v in IEnum)
 		{
-			num++;
+			count++;
 		}
 
-		return num;
+		return count;
 	}
 
 	/// <summary>
