@@ -59,10 +59,8 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
                 // Only raw line breaks are stripped; JSON escape sequences are left for the parser.
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResLoginJson resLogin = JsonConvert.DeserializeObject<ResLoginJson>(hasil);
@@ -146,9 +144,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResLogoutJson resLogout = JsonConvert.DeserializeObject<ResLogoutJson>(hasil);
@@ -219,9 +215,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 // Only SUCCESS reaches ForgotPasswordManager. Other error codes besides
@@ -287,9 +281,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListProjectJson resListProject = JsonConvert.DeserializeObject<ResListProjectJson>(hasil);
@@ -363,9 +355,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListProjectJson resListProject = JsonConvert.DeserializeObject<ResListProjectJson>(hasil);
@@ -436,9 +426,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListProjectJson resListProject = JsonConvert.DeserializeObject<ResListProjectJson>(hasil);
@@ -505,9 +493,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
                 // Only the detail view turns the server's *br* marker into a real newline. It runs
                 // after the newline strip above, so these line breaks survive parsing as literal
@@ -582,9 +568,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResProjectDetailJson resListProjectDetail = JsonConvert.DeserializeObject<ResProjectDetailJson>(hasil);
@@ -652,9 +636,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResListGallery2D resListgallery2D = JsonConvert.DeserializeObject<ResListGallery2D>(hasil);
@@ -726,9 +708,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResConfig resAbout = JsonConvert.DeserializeObject<ResConfig>(www.text);
@@ -791,9 +771,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResConfig resContactUs = JsonConvert.DeserializeObject<ResConfig>(hasil);
@@ -856,9 +834,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 ResNews resNews = JsonConvert.DeserializeObject<ResNews>(www.text);
@@ -935,9 +911,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 Debug.Log(hasil);
@@ -1007,9 +981,7 @@ public class ApiConnection : MonoBehaviour
         {
             try
             {
-                string hasil = string.Empty;
-
-                hasil = www.text;
+                string hasil = www.text;
                 hasil = hasil.Replace("\n", string.Empty);
 
                 Debug.Log(hasil);

@@ -57,8 +57,7 @@ public class DownloadManager : MonoBehaviour
                 Debug.Log(path);
                 // A failed request keeps the saved picture and goes to the error below.
                 if (!string.IsNullOrEmpty(www.error)) throw new System.Exception(www.error);
-                byte[] pdfAsBytes = www.bytes;
-                File.WriteAllBytes(path, pdfAsBytes);
+                File.WriteAllBytes(path, www.bytes);
                 textInfo.text += "\n path : " + path;
                 FinishDownload();
             }

@@ -258,9 +258,8 @@ public class FloatingMenuManager : MonoBehaviour {
                 len += 1;
             }
         }
-        float spaceX = 0;
+        float spaceX = 60;
         float posX = 0;
-        spaceX = 60;
 
         if (IsOdd(len) == true) {
             // Worked example: with len 3, posX = -(1) * 60 = -60, so the buttons sit at -60, 0 and
@@ -290,7 +289,7 @@ public class FloatingMenuManager : MonoBehaviour {
                 if (img360.style_name.Contains("_malam")) {
                     continue;
                 }
-                GameObject styleMenuInstantiate = Instantiate(defStyleMenu, this.defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), this.containerStyleMenu.transform) as GameObject;
+                GameObject styleMenuInstantiate = Instantiate(defStyleMenu, defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), containerStyleMenu.transform);
                 styleMenuInstantiate.name = "MenuStyleRoom-" + img360.id_image;
                 RectTransform styleMenuRect = styleMenuInstantiate.GetComponent<RectTransform>();
                 styleMenuRect.localPosition = new Vector3(posX, 8f, 0f);
@@ -307,7 +306,7 @@ public class FloatingMenuManager : MonoBehaviour {
                 roomMenuTapObjectManager.floatingMenuManager = this;
 
                 // The suffix is dropped so the button shows just the style name.
-                styleMenuInstantiate.gameObject.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_siang", string.Empty);
+                styleMenuInstantiate.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_siang", string.Empty);
 
                 StartCoroutine(IEnumeratorSetStyleMenuImage(image2d, img360.thumbnail_url));
 
@@ -328,9 +327,8 @@ public class FloatingMenuManager : MonoBehaviour {
                 len += 1;
             }
         }
-        float spaceX = 0;
+        float spaceX = 60;
         float posX = 0;
-        spaceX = 60;
 
         if (IsOdd(len) == true) {
             // The same centring as the day menu, but computed from the "_malam" count.
@@ -357,7 +355,7 @@ public class FloatingMenuManager : MonoBehaviour {
                 if (img360.style_name.Contains("_siang")) {
                     continue;
                 }
-                GameObject styleMenuInstantiate = Instantiate(defStyleMenu, this.defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), this.containerStyleMenu.transform) as GameObject;
+                GameObject styleMenuInstantiate = Instantiate(defStyleMenu, defStyleMenu.transform.localPosition, new Quaternion(0f, 0f, 0f, 0f), containerStyleMenu.transform);
                 styleMenuInstantiate.name = "MenuStyleRoom-" + img360.id_image;
                 RectTransform styleMenuRect = styleMenuInstantiate.GetComponent<RectTransform>();
                 styleMenuRect.localPosition = new Vector3(posX, 8f, 0f);
@@ -374,7 +372,7 @@ public class FloatingMenuManager : MonoBehaviour {
                 roomMenuTapObjectManager.btnName = styleMenuInstantiate.name;
                 roomMenuTapObjectManager.floatingMenuManager = this;
 
-                styleMenuInstantiate.gameObject.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_malam", string.Empty);
+                styleMenuInstantiate.transform.Find("Icon/Text").GetComponent<Text>().text = img360.style_name.Replace("_malam", string.Empty);
 
                 StartCoroutine(IEnumeratorSetStyleMenuImage(image2d, img360.thumbnail_url));
 

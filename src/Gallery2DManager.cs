@@ -40,7 +40,7 @@ public class Gallery2DManager : MonoBehaviour
         {
             foreach (Gallery2D gallery in resListGallery2D.data)
             {
-                GameObject item = Instantiate(template, container) as GameObject;
+                GameObject item = Instantiate(template, container);
                 item.name = "ObjectGallery~" + gallery.id;
                 item.transform.Find("Caption").GetComponent<Text>().text = gallery.caption;
                 item.SetActive(true);

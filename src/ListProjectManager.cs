@@ -328,8 +328,7 @@ public class ListProjectManager : MonoBehaviour
 	{
 		if (projectList.Count > 0)
 		{
-			var tempList = projectList;
-			dbManager.CreateProject(tempList);
+			dbManager.CreateProject(projectList);
 			
 		}
 		
@@ -506,9 +505,8 @@ public class ListProjectManager : MonoBehaviour
 	{
 		Hashtable headers = new Hashtable();
 		headers.Add("User-Agent", "Studio-Kunkun3D");
-		string tempImageSource;
 		// The thumbnail is read back from the local file saved earlier, not from the server URL.
-		tempImageSource = "file://" + project.imagethumb_url;
+		string tempImageSource = "file://" + project.imagethumb_url;
 		
 		using (var www = new WWW(tempImageSource,null,headers))
 		{

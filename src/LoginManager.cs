@@ -54,8 +54,7 @@ public class LoginManager : MonoBehaviour
                 // project name; it must match the layout used when projects were saved, or old
                 // folders are left behind.
                 var folder = Application.persistentDataPath + "/" + p.is_free + "~project~" + p.name;
-                bool existDir = System.IO.Directory.Exists(folder);
-                if (existDir)
+                if (System.IO.Directory.Exists(folder))
                 {
                     // Recursive delete, so every file inside the project folder goes too.
                     System.IO.Directory.Delete(folder, true);

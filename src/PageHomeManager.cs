@@ -34,7 +34,7 @@ public class PageHomeManager : MonoBehaviour
     {
         foreach (Project project in resListProjectJson.data)
         {
-            GameObject slide = Instantiate(template, container) as GameObject;
+            GameObject slide = Instantiate(template, container);
             slide.name = "ObjectSlider~" + project.id;
             slide.transform.Find("Name").GetComponent<Text>().text = project.name;
             listSlider.Add(slide);

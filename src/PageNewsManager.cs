@@ -31,7 +31,7 @@ public class PageNewsManager : MonoBehaviour
 
         foreach (News news in resNews.data)
         {
-            GameObject item = Instantiate(template, container) as GameObject;
+            GameObject item = Instantiate(template, container);
             item.name = "ObjectNews~" + news.id;
             item.transform.Find("Title").GetComponent<Text>().text = news.title;
             item.transform.Find("Date").GetComponent<Text>().text = news.date_post_string;
